@@ -12,15 +12,18 @@ using Enterprise.Scheduling;
 using Enterprise.Scheduling.Configuration;
 using Enterprise.Scheduling.Managing;
 using Enterprise.Scheduling.Managing.TaskFactories;
+using Enterprise.Scheduling.Remote;
 
 namespace Example
 {
 	/// <summary>
-	/// Works in steps of a tenth of a second until it is done or told to abort.
+	/// Works in steps of a tenth of a second until it is done or told to abort, and reports the
+	/// steps done.
 	/// </summary>
-	internal sealed class StepTask : ITask
+	internal sealed class StepTask : IProgressReporter
 	{
 		private readonly int _steps;
+		private volatile int _stepsDone;
 		private volatile bool _aborted;
 
 		public StepTask(int steps)
@@ -31,7 +34,12 @@ namespace Example
 		public void Execute(TaskStartReason taskStartReason)
 		{
 			Console.WriteLine("  executing {0} steps, started by {1}", _steps, taskStartReason);
-			for (var step = 0; step < _steps && !_aborted; step++) Thread.Sleep(100);
+			for (; _stepsDone < _steps && !_aborted; _stepsDone++) Thread.Sleep(100);
+		}
+
+		public object ReportProgress()
+		{
+			return string.Format("{0} of {1} steps", _stepsDone, _steps);
 		}
 
 		public void TryAbort()
@@ -102,6 +110,19 @@ namespace Example
 				WaitFor(taskId, ExecutionState.Stopped);
 			}
 
+			Console.WriteLine("Run 'backup' through the remote contract, watch it and abort it:");
+			var remoteOperator = new RemoteTaskOperator("backup", new RemoteTaskManager(manager));
+			remoteOperator.Run();
+			WaitFor("backup", ExecutionState.Running);
+			for (var poll = 0; poll < 3; poll++)
+			{
+				Thread.Sleep(250);
+				PrintState(remoteOperator.GetState());
+			}
+			remoteOperator.Abort();
+			WaitFor("backup", ExecutionState.Stopped);
+			PrintState(remoteOperator.GetState());
+
 			Console.WriteLine("When each task is next due:");
 			var scheduleProvider = new ConfiguredScheduleProvider(new LocalCurrentTimeProvider());
 			scheduleProvider.Updated += () => Console.WriteLine("  schedules updated at {0}", DateTime.Now);
@@ -120,6 +141,11 @@ namespace Example
 
 			taskManager.Dispose();
 			Console.WriteLine("Task manager disposed.");
+		}
+
+		private static void PrintState(TaskState state)
+		{
+			Console.WriteLine("  remote state: {0}, progress: {1}", state.ExecutionState, state.Progress ?? "none");
 		}
 
 		private static void WaitFor(string taskId, ExecutionState state)

@@ -7,6 +7,7 @@ using Enterprise.Common.Scheduling;
 using Enterprise.Common.Threading;
 using Enterprise.Scheduling.Managing;
 using Enterprise.Scheduling.Managing.TaskFactories;
+using Enterprise.Scheduling.Remote;
 using Xunit;
 
 namespace Enterprise.Scheduling.Tests
@@ -14,7 +15,7 @@ namespace Enterprise.Scheduling.Tests
 	/// <summary>
 	/// Runs until released or told to abort, and records what it is told.
 	/// </summary>
-	internal sealed class ProbeTask : ITask, IDisposable
+	internal class ProbeTask : ITask, IDisposable
 	{
 		public readonly ManualResetEventSlim Started = new ManualResetEventSlim();
 		public readonly ManualResetEventSlim Release = new ManualResetEventSlim();
@@ -42,6 +43,14 @@ namespace Enterprise.Scheduling.Tests
 		public void Dispose()
 		{
 			Disposed = true;
+		}
+	}
+
+	internal sealed class ReportingProbeTask : ProbeTask, IProgressReporter
+	{
+		public object ReportProgress()
+		{
+			return "halfway";
 		}
 	}
 
