@@ -40,6 +40,8 @@ namespace Enterprise.Scheduling.Tests
 
 			Assert.Equal(new[] { Pending, Stopped }, harness.WaitFor("backup", Stopped));
 			Assert.Equal(0, task.Executions);
+			Assert.Null(harness.Manager.GetTaskExecutionMonitor("backup").Task);
+			Assert.True(task.Disposed);
 
 			taskOperator.Run(TaskStartReason.Manual);
 			Assert.True(task.Started.Wait(TimeSpan.FromSeconds(10)));

@@ -58,9 +58,17 @@ namespace Enterprise.Scheduling.Managing
 
 		public void Abort()
 		{
-			// A task still pending is dropped straight to Stopped; ExecuteTask then finds the
-			// state is not Pending and never starts it.
-			if (TryChangeExecutionState(ExecutionState.Pending, ExecutionState.Stopped)) return;
+			// A task still pending is dropped straight to Stopped and disposed and cleared under
+			// the lock, so no new Run can start before; ExecuteTask then finds the state is not
+			// Pending and never starts it.
+			lock (_syncRoot)
+			{
+				if (TryChangeExecutionState(ExecutionState.Pending, ExecutionState.Stopped))
+				{
+					ClearTask();
+					return;
+				}
+			}
 			// Only a running task is told to abort; from Stopped or Aborting the call does
 			// nothing.
 			if (!TryChangeExecutionState(ExecutionState.Running, ExecutionState.Aborting)) return;
