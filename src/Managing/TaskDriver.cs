@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using Enterprise.Common;
 using Enterprise.Common.Aop;
@@ -149,8 +150,7 @@ namespace Enterprise.Scheduling.Managing
 
 		private void ClearTask()
 		{
-			var task = _task;
-			task.DisposeIfDisposable();
+			_task.DisposeIfDisposable();
 			_task = null;
 		}
 
@@ -159,7 +159,7 @@ namespace Enterprise.Scheduling.Managing
 			return TryChangeExecutionState(new[] { expectedState }, newState);
 		}
 
-		private bool TryChangeExecutionState(System.Collections.Generic.IEnumerable<ExecutionState> expectedStates, ExecutionState newState)
+		private bool TryChangeExecutionState(IEnumerable<ExecutionState> expectedStates, ExecutionState newState)
 		{
 			lock (_syncRoot)
 			{
